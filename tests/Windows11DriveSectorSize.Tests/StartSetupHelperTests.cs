@@ -12,9 +12,9 @@ public class StartSetupHelperTests
 {
     private static readonly string ProgramFolder = Path.GetDirectoryName(typeof(StartSetupHelper).Assembly.Location);
 
-    private static bool IsFoundIn(string folderBelowProgram)
+    private static bool IsFoundIn(params string[] foldersBelowProgram)
     {
-        var setupFolder = Path.Combine(ProgramFolder, folderBelowProgram);
+        var setupFolder = Path.Combine([ProgramFolder, .. foldersBelowProgram]);
         Directory.CreateDirectory(setupFolder);
         var setupFile = Path.Combine(setupFolder, "Demo_KemSetup.exe");
         File.WriteAllText(setupFile, "");
@@ -25,8 +25,8 @@ public class StartSetupHelperTests
         finally
         {
             File.Delete(setupFile);
-            if (folderBelowProgram != "")
-                Directory.Delete(Path.Combine(ProgramFolder, folderBelowProgram.Split('/')[0]), true);
+            if (foldersBelowProgram.Length > 0)
+                Directory.Delete(Path.Combine(ProgramFolder, foldersBelowProgram[0]), true);
         }
     }
 
@@ -39,7 +39,7 @@ public class StartSetupHelperTests
     [Fact]
     public void SetupOutsideDirectSubfoldersIsNotFound()
     {
-        Assert.False(IsFoundIn(""));
-        Assert.False(IsFoundIn("setup/deeper"));
+        Assert.False(IsFoundIn());
+        Assert.False(IsFoundIn("setup", "deeper"));
     }
 }

@@ -70,7 +70,7 @@ namespace Windows11DriveSectorSize.Helper
 
         private bool IsPhysicalSectorSizeKeyExisting()
         {
-            var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
+            using var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
             var existingRkValueNames = rkStorage.GetValueNames();
             var valueNameToAdd = "ForcedPhysicalSectorSizeInBytes";
 
@@ -84,7 +84,7 @@ namespace Windows11DriveSectorSize.Helper
 
         private string[] GetPhysicalSectorSizeKeyValue()
         {
-            var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
+            using var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
             var existingRkValueNames = rkStorage.GetValueNames();
             var valueNameToAdd = "ForcedPhysicalSectorSizeInBytes";
 
@@ -101,7 +101,7 @@ namespace Windows11DriveSectorSize.Helper
 
         private void CreatePhysicalSectorSizeKey()
         {
-            var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
+            using var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
             var existingRkValueNames = rkStorage.GetValueNames();
             var valueNameToAdd = "ForcedPhysicalSectorSizeInBytes";
 
@@ -116,7 +116,7 @@ namespace Windows11DriveSectorSize.Helper
 
         private void DeletePhysicalSectorSizeKey()
         {
-            var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
+            using var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
             var existingRkValueNames = rkStorage.GetValueNames();
             var valueNameToAdd = "ForcedPhysicalSectorSizeInBytes";
             if (existingRkValueNames.Contains(valueNameToAdd))
@@ -128,7 +128,7 @@ namespace Windows11DriveSectorSize.Helper
         private void RunApplicationAfterRestart(string applicationPath, string keyName)
         {
             // RunOnce entries run once at the next logon and are then removed by Windows.
-            var rkRunOnce = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\RunOnce", true);
+            using var rkRunOnce = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\RunOnce", true);
             var existingRkRunOnceKeys = rkRunOnce.GetValueNames();
             
             // Keeps any entry already registered under this name instead of replacing its path.
@@ -140,7 +140,7 @@ namespace Windows11DriveSectorSize.Helper
 
         private void AddT1800SqlFlag()
         {
-            var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\MSSQL$RENRARAV19", true);
+            using var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\MSSQL$RENRARAV19", true);
             var existingRkValueNames = rkStorage.GetValueNames();
             var valueNameToChange = "ImagePath";
 

@@ -11,7 +11,14 @@ namespace Windows11DriveSectorSize.Helper;
         private readonly Action<object> _execute;
         private readonly Func<object, bool> _canExecute;
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Handed to WPF's CommandManager, so every command is queried again together.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public RelayCommand(Action<object> execute, Func<object, bool> canExecute)
         {
@@ -31,6 +38,6 @@ namespace Windows11DriveSectorSize.Helper;
 
         public void RaiseCanExecuteChanged()
         {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            CommandManager.InvalidateRequerySuggested();
         }
     }

@@ -108,67 +108,74 @@ namespace Windows11DriveSectorSize.ViewModel;
             // Disables all commands bound to CanExecuteCommand until the analysis finishes.
             canExecute = false;
 
-        // Determine current operating system version
-        var osVersion = await OsInfo.GetCurrentOsVersionAsync().ConfigureAwait(true);
-        switch (osVersion)
+        try
         {
-            case Helper.OsVersion.Windows10:
-                AnalyzeResult = AnalyzeResult.Ok;
-                AnalyzeMessage = $"Windows 10.{Environment.NewLine}You can now start the installation of the KEM.";
-                break;
+            // Determine current operating system version
+            var osVersion = await OsInfo.GetCurrentOsVersionAsync().ConfigureAwait(true);
+            switch (osVersion)
+            {
+                case Helper.OsVersion.Windows10:
+                    AnalyzeResult = AnalyzeResult.Ok;
+                    AnalyzeMessage = $"Windows 10.{Environment.NewLine}You can now start the installation of the KEM.";
+                    break;
 
-            case Helper.OsVersion.Windows11:
-                // Both values are read before branching, so the registry is queried even when the
-                // key is absent.
-                var isKeyExisting = await RegistryHelper.IsPhysicalSectorSizeKeyExistingAsync();
-                var isSectorSizeValid = await IsSectorSizeValid();
-                if (isKeyExisting)
-                {
-                    if (isSectorSizeValid)
+                case Helper.OsVersion.Windows11:
+                    // Both values are read before branching, so the registry is queried even when the
+                    // key is absent.
+                    var isKeyExisting = await RegistryHelper.IsPhysicalSectorSizeKeyExistingAsync();
+                    var isSectorSizeValid = await IsSectorSizeValid();
+                    if (isKeyExisting)
                     {
-                        AnalyzeResult = AnalyzeResult.Ok;
-                        AnalyzeMessage = $"Your operating system meets the requirements for the KEM installation.{Environment.NewLine}You can now start the installation of the KEM.";
+                        if (isSectorSizeValid)
+                        {
+                            AnalyzeResult = AnalyzeResult.Ok;
+                            AnalyzeMessage = $"Your operating system meets the requirements for the KEM installation.{Environment.NewLine}You can now start the installation of the KEM.";
+                        }
+                        else
+                        {
+                            AnalyzeResult = AnalyzeResult.SectorSizeTooBig;
+                            AnalyzeMessage = "The registry key already exists, but is not compatible for an SQL Server installation.";
+                        }
                     }
                     else
                     {
-                        // AnalyzeResult is left at its previous value here, which is
-                        // SectorSizeTooBig after construction.
-                        AnalyzeMessage = "The registry key already exists, but is not compatible for an SQL Server installation.";
+                        var physicalSectorSize = await DriveInfo.GetPhysicalSectorSizeAsync();
+                        // Sizes up to 4096 bytes pass; for example 4096 is accepted and 8192 is
+                        // rejected.
+                        if (physicalSectorSize > 4096)
+                        {
+                            AnalyzeResult = AnalyzeResult.SectorSizeTooBig;
+                            AnalyzeMessage = $"The sector size is too big: {physicalSectorSize} bytes.";
+                            // Only this branch shows the button; nothing in this method collapses it
+                            // again on a later run.
+                            SectorSizeButtonVisibility = Visibility.Visible;
+                        }
+                        else
+                        {
+                            AnalyzeResult = AnalyzeResult.Ok;
+                            AnalyzeMessage = $"Your operating system meets the requirements for the KEM installation.{Environment.NewLine}You can now start the installation of the KEM.";
+                        }
                     }
-                }
-                else
-                {
-                    var physicalSectorSize = await DriveInfo.GetPhysicalSectorSizeAsync();
-                    // Sizes up to 4096 bytes pass; for example 4096 is accepted and 8192 is
-                    // rejected.
-                    if (physicalSectorSize > 4096)
-                    {
-                        AnalyzeResult = AnalyzeResult.SectorSizeTooBig;
-                        AnalyzeMessage = $"The sector size is too big: {physicalSectorSize} bytes.";
-                        // Only this branch shows the button; nothing in this method collapses it
-                        // again on a later run.
-                        SectorSizeButtonVisibility = Visibility.Visible;
-                    }
-                    else
-                    {
-                        AnalyzeResult = AnalyzeResult.Ok;
-                        AnalyzeMessage = $"Your operating system meets the requirements for the KEM installation.{Environment.NewLine}You can now start the installation of the KEM.";
-                    }
-                }
-                break;
+                    break;
 
-            case Helper.OsVersion.Unknown:
-                AnalyzeResult = AnalyzeResult.WindowsTooOld;
-                AnalyzeMessage = $"Windows version is too old. At least Windows 10 is needed!";
-                break;
+                case Helper.OsVersion.Unknown:
+                    AnalyzeResult = AnalyzeResult.WindowsTooOld;
+                    AnalyzeMessage = $"Windows version is too old. At least Windows 10 is needed!";
+                    break;
+            }
         }
-
-        // The cursor and command state are restored only when no step above throws.
-        Mouse.OverrideCursor = defaultCursor;
-        // Setting the flag alone does not refresh bound buttons; RaiseCanExecuteChanged is called
-        // just for AnalyzeCommand.
-        canExecute = true;
-        ((Helper.RelayCommand)AnalyzeCommand).RaiseCanExecuteChanged();
+        catch
+        {
+            AnalyzeMessage = $"An error occured.";
+        }
+        finally
+        {
+            // The cursor and command state are restored even when a step above throws.
+            Mouse.OverrideCursor = defaultCursor;
+            // RaiseCanExecuteChanged asks WPF to query every command again, not just AnalyzeCommand.
+            canExecute = true;
+            ((Helper.RelayCommand)AnalyzeCommand).RaiseCanExecuteChanged();
+        }
     }
 
     protected override async void OnSetSectorSizeCommand(object obj)
@@ -186,36 +193,41 @@ namespace Windows11DriveSectorSize.ViewModel;
             }
             else
             {
+                SetSectorSizeResult = ChangeRegistryResult.Error;
                 SetSectorSizeMessage = "Create key failed!";
             }
         }
         catch
         {
-            // Failure sets the shared Result property, not SetSectorSizeResult.
-            Result = ChangeRegistryResult.Error;
+            SetSectorSizeResult = ChangeRegistryResult.Error;
             SetSectorSizeMessage = $"An error occured.{Environment.NewLine}{Environment.NewLine}The registry could not be modified.";
         }
         canExecute = true;
     }
 
-    /// <summary>
-    /// No try/catch here, so an exception from the registry calls leaves canExecute false.
-    /// </summary>
     private async void OnDeleteSectorSizeCommand(object obj)
     {
         canExecute = false;
-        await RegistryHelper.DeletePhysicalSectorSizeKeyAsync();
-        // The delete is confirmed by checking that the key is gone afterwards.
-        var isKeyExisting = await RegistryHelper.IsPhysicalSectorSizeKeyExistingAsync();
-        if (!isKeyExisting)
+        try
         {
-            DeleteSectorSizeResult = ChangeRegistryResult.Ok;
-            DeleteSectorSizeMessage = $"The key was successfully deleted in the registry.";
+            await RegistryHelper.DeletePhysicalSectorSizeKeyAsync();
+            // The delete is confirmed by checking that the key is gone afterwards.
+            var isKeyExisting = await RegistryHelper.IsPhysicalSectorSizeKeyExistingAsync();
+            if (!isKeyExisting)
+            {
+                DeleteSectorSizeResult = ChangeRegistryResult.Ok;
+                DeleteSectorSizeMessage = $"The key was successfully deleted in the registry.";
+            }
+            else
+            {
+                DeleteSectorSizeResult = ChangeRegistryResult.Error;
+                DeleteSectorSizeMessage = "Delete key failed!";
+            }
         }
-        else
+        catch
         {
             DeleteSectorSizeResult = ChangeRegistryResult.Error;
-            DeleteSectorSizeMessage = "Delete key failed!";
+            DeleteSectorSizeMessage = $"An error occured.{Environment.NewLine}{Environment.NewLine}The registry could not be modified.";
         }
         canExecute = true;
     }

@@ -41,73 +41,82 @@ namespace Windows11DriveSectorSize.ViewModel;
             SectorSizeButtonVisibility = Visibility.Collapsed;
             canExecute = false;
 
-        // Decider.Result is set in the App constructor; a path length problem takes precedence
-        // over the OS checks.
-        switch (Decider.Result)
-        {
-            case SqlServerInstallationProblem.PathLengthTooBig:
-                AnalyzeResult = AnalyzeResult.PathLengthTooBig;
-                AnalyzeMessage = $"Path length of the installation directory is probably too long. Please move the KEM installation to a shorter directory, e.g. C:\\temp.{Environment.NewLine}{Environment.NewLine}You can still try to install KEM. However, an error will probably appear during the installation.";
-                // The user may still continue despite the long path.
-                ProceedButtonVisibility = Visibility.Visible;
-                break;
+            try
+            {
+                // Decider.Result is set in the App constructor; a path length problem takes precedence
+                // over the OS checks.
+                switch (Decider.Result)
+                {
+                    case SqlServerInstallationProblem.PathLengthTooBig:
+                        AnalyzeResult = AnalyzeResult.PathLengthTooBig;
+                        AnalyzeMessage = $"Path length of the installation directory is probably too long. Please move the KEM installation to a shorter directory, e.g. C:\\temp.{Environment.NewLine}{Environment.NewLine}You can still try to install KEM. However, an error will probably appear during the installation.";
+                        // The user may still continue despite the long path.
+                        ProceedButtonVisibility = Visibility.Visible;
+                        break;
 
-            default:
-                    // Determine current operating system version
-                    var osVersion = await OsInfo.GetCurrentOsVersionAsync().ConfigureAwait(true);
-                    switch (osVersion)
-                    {
-                        case Helper.OsVersion.Windows10:
-                            AnalyzeResult = AnalyzeResult.Ok;
-                            AnalyzeMessage = $"Your operating system meets the requirements for the KEM installation.{Environment.NewLine}You can now start the installation of the KEM.";
-                            break;
-
-                        case Helper.OsVersion.Windows11:
-                            var isKeyExisting = await RegistryHelper.IsPhysicalSectorSizeKeyExistingAsync();
-                            var isSectorSizeValid = await IsSectorSizeValid();
-                            if (isKeyExisting)
+                    default:
+                            // Determine current operating system version
+                            var osVersion = await OsInfo.GetCurrentOsVersionAsync().ConfigureAwait(true);
+                            switch (osVersion)
                             {
-                                if (isSectorSizeValid)
-                                {
-                                    // AnalyzeResult is not set in either key exists branch, so it
-                                    // keeps its earlier value.
-                                    AnalyzeMessage = $"The key already exists. You can delete the key from the registry with the button below. After deleting, the computer will restart.";
-                                }
-                                else
-                                {
-                                    AnalyzeMessage = "The registry key already exists with unknown value. The registry key must be checked manually.";
-                                }
-                            }
-                            else
-                            {
-                                var physicalSectorSize = await DriveInfo.GetPhysicalSectorSizeAsync();
-                                // Same 4096 byte limit as Decider, so this branch agrees with the
-                                // startup decision.
-                                if (physicalSectorSize > 4096)
-                                {
-                                    AnalyzeResult = AnalyzeResult.SectorSizeTooBig;
-                                    AnalyzeMessage = $"The KEM Installation Analyzer has determined that your computer does not meet the requirements of Microsoft SQL Server and therefore cannot be installed because the physical sector size of the SSD drive is too large.{Environment.NewLine}The Microsft SQL Server database is needed to store the KEM project files.{Environment.NewLine}With a new registry entry it is possible to change the sector size of the SSD drive to a value that allows the installation and operation of the Microsof SQL Server.{Environment.NewLine}After setting the registry entry a restart of the computer is forced.";
-                                    SectorSizeButtonVisibility = Visibility.Visible;
-                                }
-                                else
-                                {
+                                case Helper.OsVersion.Windows10:
                                     AnalyzeResult = AnalyzeResult.Ok;
                                     AnalyzeMessage = $"Your operating system meets the requirements for the KEM installation.{Environment.NewLine}You can now start the installation of the KEM.";
-                                }
+                                    break;
+
+                                case Helper.OsVersion.Windows11:
+                                    var isKeyExisting = await RegistryHelper.IsPhysicalSectorSizeKeyExistingAsync();
+                                    var isSectorSizeValid = await IsSectorSizeValid();
+                                    if (isKeyExisting)
+                                    {
+                                        if (isSectorSizeValid)
+                                        {
+                                            AnalyzeResult = AnalyzeResult.Ok;
+                                            AnalyzeMessage = $"The key already exists. You can delete the key from the registry in the window that the Analysis button below opens. After deleting, restart the computer.";
+                                        }
+                                        else
+                                        {
+                                            AnalyzeResult = AnalyzeResult.SectorSizeTooBig;
+                                            AnalyzeMessage = "The registry key already exists with unknown value. The registry key must be checked manually.";
+                                        }
+                                    }
+                                    else
+                                    {
+                                        var physicalSectorSize = await DriveInfo.GetPhysicalSectorSizeAsync();
+                                        // Same 4096 byte limit as Decider, so this branch agrees with the
+                                        // startup decision.
+                                        if (physicalSectorSize > 4096)
+                                        {
+                                            AnalyzeResult = AnalyzeResult.SectorSizeTooBig;
+                                            AnalyzeMessage = $"The KEM Installation Analyzer has determined that your computer does not meet the requirements of Microsoft SQL Server and therefore cannot be installed because the physical sector size of the SSD drive is too large.{Environment.NewLine}The Microsft SQL Server database is needed to store the KEM project files.{Environment.NewLine}With a new registry entry it is possible to change the sector size of the SSD drive to a value that allows the installation and operation of the Microsof SQL Server.{Environment.NewLine}After setting the registry entry a restart of the computer is forced.";
+                                            SectorSizeButtonVisibility = Visibility.Visible;
+                                        }
+                                        else
+                                        {
+                                            AnalyzeResult = AnalyzeResult.Ok;
+                                            AnalyzeMessage = $"Your operating system meets the requirements for the KEM installation.{Environment.NewLine}You can now start the installation of the KEM.";
+                                        }
+                                    }
+                                    break;
+
+                                case Helper.OsVersion.Unknown:
+                                    AnalyzeResult = AnalyzeResult.WindowsTooOld;
+                                    AnalyzeMessage = $"Windows version is too old. At least Windows 10 is needed!";
+                                    break;
                             }
                             break;
-
-                        case Helper.OsVersion.Unknown:
-                            AnalyzeResult = AnalyzeResult.WindowsTooOld;
-                            AnalyzeMessage = $"Windows version is too old. At least Windows 10 is needed!";
-                            break;
-                    }
-                    break;
-        }
-
-        Mouse.OverrideCursor = defaultCursor;
-            canExecute = true;
-            ((Helper.RelayCommand)AnalyzeCommand).RaiseCanExecuteChanged();
+                }
+            }
+            catch
+            {
+                AnalyzeMessage = $"An error occured.";
+            }
+            finally
+            {
+                Mouse.OverrideCursor = defaultCursor;
+                canExecute = true;
+                ((Helper.RelayCommand)AnalyzeCommand).RaiseCanExecuteChanged();
+            }
         }
 
         protected override async void OnSetSectorSizeCommand(object obj)
@@ -162,15 +171,18 @@ namespace Windows11DriveSectorSize.ViewModel;
                 }
                 else
                 {
-                    // The dialog was accepted but no restart happens, and canExecute stays false
-                    // on this path and in the catch.
+                    // The dialog was accepted but no restart happens, so the commands are enabled
+                    // again for another try.
+                    Result = ChangeRegistryResult.Error;
                     SetSectorSizeMessage = "Create key failed!";
+                    canExecute = true;
                 }
             }
             catch
             {
                 Result = ChangeRegistryResult.Error;
                 SetSectorSizeMessage = $"An error occured.{Environment.NewLine}{Environment.NewLine}The registry could not be modified.";
+                canExecute = true;
             }
         }
 

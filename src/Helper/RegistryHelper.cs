@@ -72,9 +72,9 @@ namespace Windows11DriveSectorSize.Helper
         {
             using var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
             var existingRkValueNames = rkStorage.GetValueNames();
-            var valueNameToAdd = "ForcedPhysicalSectorSizeInBytes";
+            var valueName = "ForcedPhysicalSectorSizeInBytes";
 
-            if (existingRkValueNames.Contains(valueNameToAdd))
+            if (existingRkValueNames.Contains(valueName))
             {
                 return true;
             }
@@ -86,13 +86,13 @@ namespace Windows11DriveSectorSize.Helper
         {
             using var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
             var existingRkValueNames = rkStorage.GetValueNames();
-            var valueNameToAdd = "ForcedPhysicalSectorSizeInBytes";
+            var valueName = "ForcedPhysicalSectorSizeInBytes";
 
-            if (existingRkValueNames.Contains(valueNameToAdd))
+            if (existingRkValueNames.Contains(valueName))
             {
                 // The value is written as a multi-string, so it reads back as string[]; any other
                 // stored type yields null here.
-                return rkStorage.GetValue(valueNameToAdd) as string[];
+                return rkStorage.GetValue(valueName) as string[];
             }
 
             // Returns an empty array, not null, when the value is absent.
@@ -118,10 +118,10 @@ namespace Windows11DriveSectorSize.Helper
         {
             using var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\stornvme\Parameters\Device", true);
             var existingRkValueNames = rkStorage.GetValueNames();
-            var valueNameToAdd = "ForcedPhysicalSectorSizeInBytes";
-            if (existingRkValueNames.Contains(valueNameToAdd))
+            var valueName = "ForcedPhysicalSectorSizeInBytes";
+            if (existingRkValueNames.Contains(valueName))
             {
-                rkStorage.DeleteValue(valueNameToAdd);
+                rkStorage.DeleteValue(valueName);
             }
         }
 
@@ -140,21 +140,21 @@ namespace Windows11DriveSectorSize.Helper
 
         private void AddT1800SqlFlag()
         {
-            using var rkStorage = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\MSSQL$RENRARAV19", true);
-            var existingRkValueNames = rkStorage.GetValueNames();
+            using var rkSqlService = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\MSSQL$RENRARAV19", true);
+            var existingRkValueNames = rkSqlService.GetValueNames();
             var valueNameToChange = "ImagePath";
 
             if (existingRkValueNames.Contains(valueNameToChange))
             {
                 // The service command line is extended in place, so the flag is passed to the
                 // database service at its next start.
-                var imagePathValue = rkStorage.GetValue(valueNameToChange).ToString();
+                var imagePathValue = rkSqlService.GetValue(valueNameToChange).ToString();
 
                 // The substring check keeps repeated runs from appending the flag twice.
                 if (!imagePathValue.Contains("-T1800"))
                 {
                     imagePathValue += " -T1800";
-                    rkStorage.SetValue(valueNameToChange, imagePathValue);
+                    rkSqlService.SetValue(valueNameToChange, imagePathValue);
                 }
             }
         }

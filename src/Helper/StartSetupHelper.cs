@@ -43,11 +43,11 @@ namespace Windows11DriveSectorSize.Helper
                 var directoryAssemblyFile = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 // Only direct subfolders of the executable's folder are searched, not the folder
                 // itself or deeper levels.
-                var parentDirectories = System.IO.Directory.GetDirectories(directoryAssemblyFile);
+                var subDirectories = System.IO.Directory.GetDirectories(directoryAssemblyFile);
 
-                foreach (var parentDirectory in parentDirectories)
+                foreach (var subDirectory in subDirectories)
                 {
-                    var subFiles = System.IO.Directory.GetFiles(parentDirectory);
+                    var subFiles = System.IO.Directory.GetFiles(subDirectory);
 
                     foreach (var subFile in subFiles)
                     {

@@ -17,22 +17,18 @@ namespace Windows11DriveSectorSize.Helper
         /// </summary>
         internal async Task<bool> IsPhysicalSectorSizeKeyExistingAsync()
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 return IsPhysicalSectorSizeKeyExisting();
             });
-
-            return result;
         }
 
         internal async Task<string[]> GetPhysicalSectorSizeKeyValueAsync()
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 return GetPhysicalSectorSizeKeyValue();
             });
-
-            return result;
         }
 
         internal async Task CreatePhysicalSectorSizeKeyAsync()

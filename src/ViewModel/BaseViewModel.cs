@@ -181,8 +181,8 @@ public class BaseViewModel : BaseNotifyPropertyChanged
             var value = response[0];
             // Only the first '*' is removed before parsing; for example "4095*" becomes "4095" and
             // parses as valid.
-            var indexOfCommentStart = value.IndexOf('*');
-            var numberText = indexOfCommentStart >= 0 ? value.Remove(indexOfCommentStart, 1) : value;
+            var indexOfAsterisk = value.IndexOf('*');
+            var numberText = indexOfAsterisk >= 0 ? value.Remove(indexOfAsterisk, 1) : value;
             // Non numeric text or any value above 4095 is treated as invalid; for example 4096
             // fails.
             if (int.TryParse(numberText.Trim(), out var number) && number <= 4095)
